@@ -1,0 +1,37 @@
+using UnityEngine;
+using UnityEngine.Networking;
+
+public class ObjectPoolerScript : NetworkBehaviour 
+{
+    public GameObject pooledObject;    
+    public GameObject[] pooledObjects;    
+    public int pooledAmount = 4;       
+  
+    void Start ()
+    {
+        pooledObjects = new GameObject[pooledAmount];
+        for (int i = 0; i < pooledAmount; i++)
+        {
+            GameObject obj = Instantiate(pooledObject);
+            obj.SetActive(false);
+            pooledObjects[i] = obj;
+        }
+    }
+
+    #region UNetVersion
+
+    void UNetVersion() { }
+
+    override public bool OnSerialize(NetworkWriter writer, bool forceAll)
+    {
+        bool retVal = false;
+        return retVal;
+    }
+
+    override public void OnDeserialize(NetworkReader reader, bool initialState)
+    {
+
+    }
+
+    #endregion
+}
