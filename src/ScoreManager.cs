@@ -6,8 +6,8 @@ public class ScoreManager : MonoBehaviour
 {
 
 	Text textOutput;
-	string addScoreURL = "http://scores.example/index.php?";
-	string highscoreURL = "http://scores.example/displayunity.php?";
+	public string addScoreURL = "http://scores.example/index.php?";
+	public string highscoreURL = "http://scores.example/displayunity.php?";
 
 	void Awake ()
 	{
