@@ -135,6 +135,7 @@ public class GameManager : MonoBehaviour
                 if (Input.GetMouseButtonDown(1))
                 {
                     SendScore();
+                    currentScore = 0;
                     ChangeState(GameState.MainMenu);
                 }
                 break;

@@ -119,9 +119,7 @@ public class TunnelManager : MonoBehaviour
     /// <param name="rotVect">Vector3</param>
     public void RandomRotateOnVector(Transform obj, Vector3 rotVect)
     {
-        // Range(0, 9) returns 0 to 8, so four of the nine values are odd and the chance is 4/9
-        // rather than exactly half.
-        var check = Random.Range(0, 9);
+        var check = Random.Range(0, 2);
         if (check % 2 == 1)
         {
             var temp = obj.localRotation;
