@@ -42,16 +42,16 @@ public class ScoreServer
 
     void Serve()
     {
-        while (listener.IsListening)
+        while (true)
         {
             HttpListenerContext context;
             try
             {
                 context = listener.GetContext();
             }
-            catch (Exception) when (!listener.IsListening)
+            catch (Exception)
             {
-                return;
+                return; // stopped
             }
             var query = context.Request.QueryString;
             string body;
