@@ -2,6 +2,7 @@
 // code with the project's own components and their inspector values (blank placeholders for art), runs
 // frames, turns typed commands into the mouse and the scene's UI events, and prints what the screen shows.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text;
@@ -305,8 +306,7 @@ public class Launcher
             + Shown(panels.afterGamePanel, "after game: score " + panels.highScoreText.text + ", name field \"" + panels.nameInputLabel.text + "\""));
 
         screen.AppendLine(Invariant($"tunnel speed {tunnel.velocity.magnitude:F1} | segments passed {tunnel.PrefabCounter}"));
-        var ahead = tunnel.transform.Cast<Transform>().SelectMany(segment => segment.Cast<Transform>())
-            .Where(o => o.name != "Walls" && o.gameObject.activeInHierarchy)
+        var ahead = ObstaclesInTunnel()
             .Select(o => (o.name, box: o.GetChild(0).GetComponent<BoxCollider>().bounds))
             .Where(o => o.box.max.z > at.z - 0.5f).OrderBy(o => o.box.min.z).Take(2)
             .Select(o => Invariant($"{o.name} at z {o.box.center.z:F1} blocks x {o.box.min.x:F1}..{o.box.max.x:F1}, y {o.box.min.y:F1}..{o.box.max.y:F1}"));
@@ -318,6 +318,13 @@ public class Launcher
             + (mixer.GetFloat("sfxVol", out float sfxVol) ? Invariant($" sfx {sfxVol} dB") : "");
         screen.Append(levels == "" ? "" : " | mixer" + levels);
         return screen.ToString();
+    }
+
+    /// <summary>The obstacles placed in the tunnel's segments and in use.</summary>
+    public IEnumerable<Transform> ObstaclesInTunnel()
+    {
+        return tunnel.transform.Cast<Transform>().SelectMany(segment => segment.Cast<Transform>())
+            .Where(o => o.name != "Walls" && o.gameObject.activeInHierarchy);
     }
 
     static Text Child(GameObject panel) => panel.transform.GetChild(0).GetComponent<Text>();

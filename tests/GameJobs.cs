@@ -22,7 +22,7 @@ public class GameJobs
         Assert.True(Cursor.visible);
         Assert.True(segment.localPosition.z < z);
         game.Execute("wait 300");
-        Assert.Equal(0, Play.ActiveObstacles(game));
+        Assert.Equal(0, game.ObstaclesInTunnel().Count());
     }
 
     [Fact]
@@ -38,7 +38,7 @@ public class GameJobs
         game.player.GetComponent<Rigidbody>().detectCollisions = false;
         Play.Until(() => game.tunnel.PrefabCounter == 5);
         // Recycles 1, 2 and 3 got two obstacles each; 4, like 0, is the empty treshold-th one.
-        Assert.Equal(6, Play.ActiveObstacles(game));
+        Assert.Equal(6, game.ObstaclesInTunnel().Count());
         Assert.True(int.Parse(game.panels.inGameScorePanel.transform.GetChild(0).GetComponent<UnityEngine.UI.Text>().text) > 0);
     }
 

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
@@ -53,12 +52,6 @@ static class Play
             game.Execute("play");
         }
         Until(() => GameState.CurrState == GameState.AwaitingInput);
-    }
-
-    public static int ActiveObstacles(Launcher game)
-    {
-        return game.tunnel.transform.Cast<Transform>().SelectMany(s => s.Cast<Transform>())
-            .Count(o => o.name != "Walls" && o.gameObject.activeSelf);
     }
 
     public static FieldInfo Field(object target, string name)

@@ -48,7 +48,9 @@ namespace UnityEngine
         {
             Input.down = Input.pressed;
             Input.pressed = new bool[3];
+            // Each behaviour's state is checked as it is reached: a Start may switch others on or off.
             List<MonoBehaviour> behaviours = components.OfType<MonoBehaviour>().ToList();
+            // Routines started during this frame resume in the next one.
             List<IEnumerator> resuming = coroutines.ToList();
             foreach (MonoBehaviour b in behaviours.Where(b => !b.awoken && b.gameObject.activeInHierarchy))
             {

@@ -45,12 +45,16 @@ namespace UnityEngine
 
         internal void Advance(float deltaTime)
         {
-            if (!isPlaying || (time += deltaTime) < clip.length)
+            if (!isPlaying)
             {
                 return;
             }
-            time -= clip.length;
-            isPlaying = loop;
+            time += deltaTime;
+            if (time >= clip.length)
+            {
+                time -= clip.length;
+                isPlaying = loop;
+            }
         }
     }
 
