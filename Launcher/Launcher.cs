@@ -296,7 +296,9 @@ public class Launcher
         var screen = new StringBuilder();
         Vector3 at = player.transform.position;
         string where = !player.transform.FindChild("Player_Whole").gameObject.activeSelf ? "shattered" : player.Location == null ? "at the start" : "on the " + player.Location + " wall";
-        screen.AppendLine($"state {GameState.CurrState} | player {where} at {at} | camera z {Math.Round(cameraManager.transform.rotation.eulerAngles.z) % 360}");
+        var effects = new Behaviour[] { cameraManager.GetComponent<Bloom>(), cameraManager.GetComponent<Antialiasing>() }.Where(e => e.enabled);
+        screen.AppendLine($"state {GameState.CurrState} | player {where} at {at} | camera z {Math.Round(cameraManager.transform.rotation.eulerAngles.z) % 360}"
+            + ", effects: " + (effects.Any() ? string.Join(", ", effects.Select(e => e.GetType().Name)) : "none"));
 
         string Shown(GameObject panel, string text) => panel.activeInHierarchy ? " [" + text + "]" : "";
         screen.AppendLine("panels:" + Shown(panels.menuPanel, "menu") + Shown(panels.optionsPanel, Invariant($"options: music {options.musicLvl.value} dB, sfx {options.sfxLvl.value} dB, player sensitivity {player.sensitivity}"))
