@@ -329,7 +329,8 @@ public class Launcher
             .Where(o => o.name != "Walls" && o.gameObject.activeInHierarchy);
     }
 
-    static Text Child(GameObject panel) => panel.transform.GetChild(0).GetComponent<Text>();
+    /// <summary>The text a panel shows.</summary>
+    public static Text Child(GameObject panel) => panel.transform.GetChild(0).GetComponent<Text>();
 
     static string Invariant(FormattableString text) => text.ToString(CultureInfo.InvariantCulture);
 }

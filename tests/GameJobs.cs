@@ -39,7 +39,7 @@ public class GameJobs
         Play.Until(() => game.tunnel.PrefabCounter == 5);
         // Recycles 1, 2 and 3 got two obstacles each; 4, like 0, is the empty treshold-th one.
         Assert.Equal(6, game.ObstaclesInTunnel().Count());
-        Assert.True(int.Parse(game.panels.inGameScorePanel.transform.GetChild(0).GetComponent<UnityEngine.UI.Text>().text) > 0);
+        Assert.True(int.Parse(Launcher.Child(game.panels.inGameScorePanel).text) > 0);
     }
 
     [Fact]

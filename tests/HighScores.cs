@@ -41,7 +41,7 @@ public class HighScores : IDisposable
     public void ScoresShowLoadingThenTheServersListBestFirst()
     {
         Launcher game = Play.Start(port: port);
-        UnityEngine.UI.Text text = game.panels.hsPanel.transform.GetChild(0).GetComponent<UnityEngine.UI.Text>();
+        UnityEngine.UI.Text text = Launcher.Child(game.panels.hsPanel);
         game.Execute("scores");
         Assert.Equal("Loading Scores", text.text);
         game.Execute("wait 1");
