@@ -56,9 +56,9 @@ class ObstaclesMasterPoolerManager : MonoBehaviour {
 
     public GameObject GetObstacle(int diff, int num)
     {
-        diff = Random.Range(0, diff + 1);
         if (num == -1)
         {
+            diff = Random.Range(0, diff + 1);
             num = Random.Range(0, obstNum[diff] + 1);
         }
         else if (num > obstNum[diff])

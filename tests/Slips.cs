@@ -28,6 +28,15 @@ public class Slips
         Transform lastTier = game.obstacles.GetComponent<ObjectPoolerScript>().pooledObject.transform.GetChild(2);
         var picked = Enumerable.Range(0, 300).Select(i => pool.GetObstacle(2, -1).transform.parent).ToList();
         Assert.Contains(picked, level => level.name == lastTier.name);
+
+        // An obstacle whose copies all stand in the tunnel gives way to another of the same tier.
+        var segment = new GameObject("segment").transform;
+        foreach (GameObject branch in game.obstacles.GetComponent<ObjectPoolerScript>().pooledObjects)
+        {
+            branch.transform.GetChild(2).GetChild(0).parent = segment;
+        }
+        picked = Enumerable.Range(0, 3000).Select(i => pool.GetObstacle(2, -1).transform.parent).ToList();
+        Assert.InRange(picked.Count(level => level.name == lastTier.name), 900, 1100);
     }
 
     [Fact]
