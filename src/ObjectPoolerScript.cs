@@ -17,21 +17,4 @@ public class ObjectPoolerScript : NetworkBehaviour
             pooledObjects[i] = obj;
         }
     }
-
-    #region UNetVersion
-
-    void UNetVersion() { }
-
-    override public bool OnSerialize(NetworkWriter writer, bool forceAll)
-    {
-        bool retVal = false;
-        return retVal;
-    }
-
-    override public void OnDeserialize(NetworkReader reader, bool initialState)
-    {
-
-    }
-
-    #endregion
 }

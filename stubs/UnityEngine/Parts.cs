@@ -132,16 +132,7 @@ namespace UnityEngine.UI
 
 namespace UnityEngine.Networking
 {
-    public class NetworkWriter { }
-
-    public class NetworkReader { }
-
-    public class NetworkBehaviour : MonoBehaviour
-    {
-        public virtual bool OnSerialize(NetworkWriter writer, bool initialState) => false;
-
-        public virtual void OnDeserialize(NetworkReader reader, bool initialState) { }
-    }
+    public class NetworkBehaviour : MonoBehaviour { }
 }
 
 namespace UnityStandardAssets.ImageEffects
