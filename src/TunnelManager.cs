@@ -16,7 +16,7 @@ public class TunnelManager : MonoBehaviour
     private float timer;
     private Transform[] child;
     private float[] childZ;
-    private string objectState = "mainmenu";
+    private string objectState = ObjectState.MainMenu;
     private Vector3[] childSpawnPoints;
 
     public Transform prefabsHost;
@@ -91,7 +91,7 @@ public class TunnelManager : MonoBehaviour
 
         // Every state other than "mainmenu" ends in "running", since Run overwrites whatever state
         // was passed in.
-        if (objectState != "mainmenu")
+        if (objectState != ObjectState.MainMenu)
         {
             Init();
             Run();
@@ -170,7 +170,7 @@ public class TunnelManager : MonoBehaviour
     /// </summary>
     public void Run()
     {
-        objectState = "running";
+        objectState = ObjectState.Running;
     }
 
     /// <summary>
@@ -178,7 +178,7 @@ public class TunnelManager : MonoBehaviour
     /// </summary>
     public void Freeze()
     {
-        objectState = "frozen";
+        objectState = ObjectState.Frozen;
     }
 
     /// <summary>
@@ -187,7 +187,7 @@ public class TunnelManager : MonoBehaviour
     public void Respawn()
     {
         timer = 0;
-        objectState = "respawning";
+        objectState = ObjectState.Respawning;
     }
 
     /// <summary>
@@ -242,9 +242,9 @@ public class TunnelManager : MonoBehaviour
     {
         switch (objectState)
         {
-            case "frozen":
+            case ObjectState.Frozen:
                 break;
-            case "respawning":
+            case ObjectState.Respawning:
                 Sort();
                 // Time is clamped to respawnTime so the Lerp factor ends at exactly 1 and the
                 // equality check below can finish the rewind.
@@ -277,10 +277,10 @@ public class TunnelManager : MonoBehaviour
                 // again.
                 if (timer == respawnTime)
                 {
-                    objectState = "frozen";
+                    objectState = ObjectState.Frozen;
                 }
                 break;
-            case "running":
+            case ObjectState.Running:
                 for (int i = 0; i < child.Length; i++)
                 {
                     // Translate moves in the child's own space, so a rotated segment would move
@@ -308,7 +308,7 @@ public class TunnelManager : MonoBehaviour
                     }
                 }
                 break;
-            case "mainmenu":
+            case ObjectState.MainMenu:
                 for (int i = 0; i < child.Length; i++)
                 {
                     child[i].Translate(velocity * Time.deltaTime);
