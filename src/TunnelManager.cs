@@ -182,7 +182,7 @@ public class TunnelManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Rewinds the tunnel. It is used by ForegroundManager to make space for "respawn game" on the transition screen between Respawn game and Play
+    /// Rewinds the tunnel. It is used by GameManager to make space for "respawn game" on the transition screen between Respawn game and Play
     /// </summary>
     public void Respawn()
     {
